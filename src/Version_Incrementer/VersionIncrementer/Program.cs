@@ -16,7 +16,7 @@ namespace AndroidVersionIncrementer
         {
             // configure log4net
             string assemblyDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            string log4NetConfigPath = assemblyDirectory + "\\log4net.xml";
+            string log4NetConfigPath = Path.Combine(assemblyDirectory, "log4net.xml");
             if (File.Exists(log4NetConfigPath))
             {
                 XmlConfigurator.Configure(new FileInfo(log4NetConfigPath));
